@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SkinChoiceMenuController : MonoBehaviour
+{
+    public GameObject[] allOtherCharacter;
+}
