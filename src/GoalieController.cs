@@ -130,9 +130,8 @@ public class GoalieController : MonoBehaviour
             {
                 halfTurn = true;
 
-                // Targets about 3.67 when on the right half, otherwise 7.33; the latter lies past
-                // RIGHT.
-                returnPoint = transform.position.x > 0f ? 3f + 2f / 3f : 7f + 1f / 3f;
+                // Targets about 3.67 when on the right half, otherwise its mirror, about -3.67.
+                returnPoint = transform.position.x > 0f ? 3f + 2f / 3f : -(3f + 2f / 3f);
             }
 
             if (halfTurn && returnPoint != LEFT && returnPoint != RIGHT)
@@ -298,19 +297,19 @@ public class GoalieController : MonoBehaviour
         {
             RotateAnim();
             // Linear ease gives constant speed: a full 11-unit crossing takes simpleSpeed seconds.
-            transform.DOMove(new Vector3(RIGHT, transform.position.y, transform.position.z), simpleSpeed, false).OnComplete(Simple).SetId(0).SetEase(Ease.Linear);
+            transform.DOMove(new Vector3(RIGHT, transform.position.y, transform.position.z), simpleSpeed, false).OnComplete(Simple).SetId(1).SetEase(Ease.Linear);
         }
         else if (transform.position.x == RIGHT)
         {
             RotateAnim();
-            transform.DOMove(new Vector3(LEFT, transform.position.y, transform.position.z), simpleSpeed, false).OnComplete(Simple).SetId(0).SetEase(Ease.Linear);
+            transform.DOMove(new Vector3(LEFT, transform.position.y, transform.position.z), simpleSpeed, false).OnComplete(Simple).SetId(1).SetEase(Ease.Linear);
         }
         else if (RandomDirection())
         {
-            transform.DOMove(new Vector3(LEFT, transform.position.y, transform.position.z), RatioTimeAtPosition(simpleSpeed, LEFT), false).OnComplete(Simple).SetId(0).SetEase(Ease.Linear);
+            transform.DOMove(new Vector3(LEFT, transform.position.y, transform.position.z), RatioTimeAtPosition(simpleSpeed, LEFT), false).OnComplete(Simple).SetId(1).SetEase(Ease.Linear);
         }
         else
-            transform.DOMove(new Vector3(RIGHT, transform.position.y, transform.position.z), RatioTimeAtPosition(simpleSpeed, RIGHT), false).OnComplete(Simple).SetId(0).SetEase(Ease.Linear);
+            transform.DOMove(new Vector3(RIGHT, transform.position.y, transform.position.z), RatioTimeAtPosition(simpleSpeed, RIGHT), false).OnComplete(Simple).SetId(1).SetEase(Ease.Linear);
     }
 
     /// <summary>

@@ -40,7 +40,7 @@ public class UnityManager : MonoBehaviour
         }
         else if (result == ShowResult.Skipped || result == ShowResult.Failed)
         {
-            DOTween.Complete("delayButtonReward", false);
+            DOTween.Complete("delayReward", false);
         }
     }
 
