@@ -43,7 +43,7 @@ namespace UnityEngine
             for (var type = from.GetType(); type != typeof(Component); type = type.BaseType)
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField)) || type.Assembly == typeof(Object).Assembly))
+                    if (field.IsDefined(typeof(NonSerializedAttribute)) || !(field.IsPublic || field.IsDefined(typeof(SerializeField)) || type.Assembly == typeof(Object).Assembly))
                         continue;
                     var value = field.GetValue(from);
                     field.SetValue(to, value != null && map.TryGetValue(value, out var mapped) ? mapped : value);
@@ -308,6 +308,7 @@ namespace UnityEngine
     public static class Host
     {
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        static Dictionary<Collider, Vector3> lastPositions = new Dictionary<Collider, Vector3>();
 
         static List<MonoBehaviour> Scripts() =>
             GameObject.all.ToList().SelectMany(go => go.components.OfType<MonoBehaviour>()).Where(s => s.running).ToList();
@@ -357,6 +358,7 @@ namespace UnityEngine
             Time.time = 0;
             PlayerPrefs.prefs.Clear();
             touching.Clear();
+            lastPositions.Clear();
         }
 
         // A body that starts to overlap another collider gets OnTriggerEnter or OnCollisionEnter.
@@ -376,12 +378,16 @@ namespace UnityEngine
                         body.gameObject.SendAll("OnTriggerEnter", other);
                     else
                     {
-                        var normal = away.normalized;
+                        // Pointing back at where the body was before this step, the side it came from.
+                        var before = lastPositions.TryGetValue(body, out var last) ? last - other.transform.position : away;
+                        before.y = 0;
+                        var normal = before.normalized;
                         var contact = new ContactPoint { point = other.transform.position + normal * other.radius, normal = normal };
                         body.gameObject.SendAll("OnCollisionEnter", new Collision { collider = other, contacts = new[] { contact } });
                     }
                 }
             touching = now;
+            lastPositions = colliders.ToDictionary(c => c, c => c.transform.position);
         }
     }
 
