@@ -164,9 +164,8 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+        public string tag => gameObject.tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     }
 
     public class MonoBehaviour : Component
@@ -257,7 +256,7 @@ namespace UnityEngine
         public float radius = 0.5f;
     }
 
-    public enum RigidbodyConstraints { None = 0, FreezePosition = 14 }
+    public enum RigidbodyConstraints { FreezePosition = 14 }
 
     public class Rigidbody : Component
     {
@@ -463,7 +462,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object other) => other is Vector3 v && this == v;
         public override int GetHashCode() => (x, y, z).GetHashCode();
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     public struct Vector2
