@@ -132,8 +132,17 @@ public class BackupManager : MonoBehaviour
             //retrieve readable informations if the saved version is different from the current one
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
-            FileStream file = File.Open(path, FileMode.Open);
-            int savedVersion = (int)bf.Deserialize(file);
+            using FileStream file = File.Open(path, FileMode.Open);
+            int savedVersion;
+            try
+            {
+                savedVersion = (int)bf.Deserialize(file);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("Error while loading the backup: " + e);
+                return;
+            }
 
             if (savedVersion < version)
             {

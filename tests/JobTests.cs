@@ -211,6 +211,15 @@ public class JobTests
         Assert.Equal((42, 7, 9, 3), (game.highScore, game.highLevel, game.diamonds, game.characterSelected));
         Assert.True(game.infosCharacters[3]);
         Assert.Equal("Player3", game.player.name);
+
+        // An empty save leaves the defaults, a level 1 start, and the quit writes a good save again.
+        File.WriteAllBytes(Path.Combine(folder, "gamesave.dat"), new byte[0]);
+        Launch.Printed(() => Launch.Start(folder), errors: true);
+        Assert.Equal((0, 1), (game.highScore, game.currentLevel));
+        game.highScore = 5;
+        Host.Quit();
+        Launch.Start(folder);
+        Assert.Equal(5, game.highScore);
     }
 
     [Fact]
