@@ -51,10 +51,10 @@ public class BallController : MonoBehaviour
                         nbGoalieKilled = 0;
 
                     var pos = GameManager.env.cageGoal.transform.position;
-                    // Tagged "Shoot" so a blocked shot can kill it and a goal can chain onto its
-                    // completion.
+                    // Tagged with its own ball so a blocked shot can kill it and a goal can chain
+                    // onto its completion, leaving the other balls' shots alone.
                     transform.DOJump(new Vector3(pos.x, transform.position.y, pos.z), 1.9f, 1, 0.5f).OnStart(() => 
-                    { animator.SetTrigger("shoot"); }).SetId("Shoot").SetEase(Ease.Linear);
+                    { animator.SetTrigger("shoot"); }).SetId(gameObject).SetEase(Ease.Linear);
                     transform.DORotate(new Vector3(transform.eulerAngles.x + UnityEngine.Random.Range(-90, 90), transform.eulerAngles.y + UnityEngine.Random.Range(-90, 90), transform.eulerAngles.z + UnityEngine.Random.Range(250, 555)), 0.5f, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
 
                     // firedBallons starts at nbBallons and is decremented before indexing, so the
@@ -125,7 +125,7 @@ public class BallController : MonoBehaviour
                 // stops both tweens pulling on it, and the game ends only when the bounce
                 // finishes.
                 transform.DOMove(other.contacts[0].point + other.contacts[0].normal * 15, 0.3f).OnStart(() => 
-                { DOTween.Kill("Shoot"); })
+                { DOTween.Kill(gameObject); })
                 .OnComplete(() => 
                 { GameManager.env.GameOver(); });
 
@@ -158,7 +158,7 @@ public class BallController : MonoBehaviour
 
             // Relies on the shot tween still being alive; the settle motion runs only after the
             // jump lands.
-            DOTween.TweensById("Shoot")[0].OnComplete(() => 
+            DOTween.TweensById(gameObject)[0].OnComplete(() => 
             {
                 var durTime = UnityEngine.Random.Range(0.25f, 0.75f);
                 transform.DORotate(new Vector3(transform.eulerAngles.x + UnityEngine.Random.Range(-90, 90), transform.eulerAngles.y + UnityEngine.Random.Range(-90, 90), transform.eulerAngles.z + UnityEngine.Random.Range(-90, 90)), durTime, RotateMode.FastBeyond360).SetEase(Ease.OutCirc);
