@@ -67,7 +67,6 @@ public class FacebookManager : MonoBehaviour
         parameters["game_duration"] = time;
 
         FB.LogAppEvent("game_over", null, parameters);
-        FB.LogAppEvent("game_over");
     }
 
     #endregion
