@@ -74,7 +74,7 @@ public class InfosLevelController : MonoBehaviour
             }
         }
 
-        GameObject pop = (GameObject)Instantiate(butScore);
+        GameObject pop = Instantiate(butScore);
         TextMesh popText = pop.GetComponent<TextMesh>();
 
         if (bonusBallonFire > 0)
