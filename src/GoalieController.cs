@@ -157,13 +157,12 @@ public class GoalieController : MonoBehaviour
 
     private void OnEnable()
     {
-        // A quaternion (0,0,0,1) is the identity, so this rotates the row upright.
-        transform.DORotate(new Quaternion(0f, 0f, 0f, 1f).eulerAngles, 0.2f, RotateMode.Fast);
+        transform.DORotate(Quaternion.identity.eulerAngles, 0.2f, RotateMode.Fast);
     }
 
     private void OnDisable()
     {
-        transform.position = disabledPosition; ;
+        transform.position = disabledPosition;
         // The quaternion (1,0,0,1) is not normalised, so the angle comes from Unity's conversion
         // of it.
         transform.DORotate(new Quaternion(1f, 0f, 0f, 1f).eulerAngles, 0.2f, RotateMode.Fast);
@@ -320,7 +319,7 @@ public class GoalieController : MonoBehaviour
     {
         float ratio = (transform.position.x - LEFT) / LANDLENGTH;
 
-        if (dir == GoalieController.LEFT)
+        if (dir == LEFT)
         {
             return speedBase * ratio;
         }
