@@ -16,7 +16,7 @@ public class GameManager : MonoBehaviour
     public static GameManager env;
     public GameObject[] fireworksFx = new GameObject[2];
 
-    public GameManager.Level level = new GameManager.Level();
+    public Level level = new Level();
     public GameObject[] enemies = new GameObject[5];
     public GameObject ball, ballOnFire;
 
