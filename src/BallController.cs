@@ -170,11 +170,9 @@ public class BallController : MonoBehaviour
 
     Vector3 RandomPos()
     {
-        var pos = new Vector3();
-        var inmove = UnityEngine.Random.Range(-2.5f, 2.5f);
-        var height = UnityEngine.Random.Range(-0.5f, 0.5f);
+        var sideways = UnityEngine.Random.Range(-2.5f, 2.5f);
+        var depth = UnityEngine.Random.Range(-0.5f, 0.5f);
         // Offsets of up to 2.5 units sideways and 0.5 in depth, at a fixed height of 0.35.
-        pos = new Vector3(transform.position.x + inmove, 0.35F, transform.position.z + height);
-        return pos;
+        return new Vector3(transform.position.x + sideways, 0.35F, transform.position.z + depth);
     }
 }
